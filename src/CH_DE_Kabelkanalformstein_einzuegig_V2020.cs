@@ -10,8 +10,8 @@ namespace Subassembly
     {
         /// <summary>
         /// Runs once per AppDomain before first use; every forwarding method depends on the fields
-        /// it fills. If the template is missing and no proxy dll exists, it returns early and
-        /// leaves them null.
+        /// it fills. If the template is missing and no proxy dll exists, reading the template
+        /// throws and fails the type initializer.
         /// </summary>
         static CH_DE_Kabelkanalformstein_einzuegig_V2020()
         {
@@ -40,15 +40,13 @@ namespace Subassembly
             }
             else
             {
-                // A proxy exists but the template is gone, so the proxy is never loaded and the
-                // static fields stay null.
-                return;
+                // A proxy exists but the template is gone, so the existing proxy is loaded as it is.
             }
 
             if (b_Generateandcompileproxydll)
             {
-                // Reached only when the template exists; a missing proxy with a missing template
-                // throws here, which fails the type initializer.
+                // Reached when the proxy is missing or older than the template; a missing proxy with
+                // a missing template throws here, which fails the type initializer.
                 String str_TemplateContent = File.ReadAllText(str_SubassemblyCodeTemplateFile);
 
                 //replace placeholder with real value

@@ -70,16 +70,16 @@ namespace SubassemblyTests
 
             File.SetLastWriteTimeUtc(Template, File.GetLastWriteTimeUtc(Proxy).AddMinutes(1));
             Assert.Contains("changed " + Filled + "Draw", RunHost().Output);
+
+            File.Delete(Template);
+            Assert.Contains("changed " + Filled + "Draw", RunHost().Output);
         }
 
         [Theory]
         [InlineData("template that does not compile", "Failed to compile assembly from source!")]
         [InlineData("no template and no proxy", "TypeInitializationException")]
-        [InlineData("proxy without template", "NullReferenceException")]
         public void ErrorPathsFailTheHost(string setup, string error)
         {
-            if (setup == "proxy without template")
-                RunHost();
             if (setup == "template that does not compile")
                 File.WriteAllText(Template, "not C#");
             else
