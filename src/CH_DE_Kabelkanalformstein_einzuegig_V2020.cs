@@ -78,19 +78,19 @@ namespace Subassembly
             try
             {
                 Assembly dynamicAssembly = Assembly.LoadFrom(dllFile);
-                // Passing true makes a missing type throw, but the empty catch swallows it and the
-                // fields stay null.
+                // Passing true makes a missing type throw; the catch below rethrows it.
                 Type subassemblyProxyType = dynamicAssembly.GetType("Autodesk.SubassemblyComposer.CivilRuntime.CH_DE_Kabelkanalformstein_einzuegig_V2020", true);
                 _DrawMethod = subassemblyProxyType.GetMethod("Draw");
                 _GetLogicalNamesMethod = subassemblyProxyType.GetMethod("GetLogicalNames");
                 _GetInputParametersMethod = subassemblyProxyType.GetMethod("GetInputParameters");
                 _GetOutputParametersMethod = subassemblyProxyType.GetMethod("GetOutputParameters");
-                // Fields assigned before a later failure keep their values, so some methods may be
-                // set while the instance is null.
                 _subassemblyProxy = Activator.CreateInstance(subassemblyProxyType);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                // An exception here escapes the static constructor, so every later use of this
+                // class throws TypeInitializationException.
+                throw new ApplicationException("Failed to load proxy dll!", ex);
             }
         }
 
@@ -125,7 +125,7 @@ namespace Subassembly
         /// </summary>
         public void Draw()
         {
-            // If initialization failed, _DrawMethod is null and this throws
+            // If the proxy type has no Draw method, _DrawMethod is null and this throws
             // NullReferenceException; the same holds for the other forwarders.
             _DrawMethod.Invoke(_subassemblyProxy, null);
         }
