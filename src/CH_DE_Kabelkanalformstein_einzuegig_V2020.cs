@@ -84,6 +84,8 @@ namespace Subassembly
                 _GetLogicalNamesMethod = subassemblyProxyType.GetMethod("GetLogicalNames");
                 _GetInputParametersMethod = subassemblyProxyType.GetMethod("GetInputParameters");
                 _GetOutputParametersMethod = subassemblyProxyType.GetMethod("GetOutputParameters");
+                // Fields assigned before a later failure keep their values, so some methods may be
+                // set while the instance is null.
                 _subassemblyProxy = Activator.CreateInstance(subassemblyProxyType);
             }
             catch (Exception ex)
